@@ -171,31 +171,16 @@ public class ucStateTests
     }
 
     [Fact]
-    public void Tag_start_state_toggles_bnode_and_raises_StatePlaceLink_both_times()
+    public void Tag_start_and_end_state_toggle_bnode_and_enode_and_raise_their_events_both_times()
     {
         var uc = new ucState(1) { StateIndex = 5 };
-        var seen = new List<int>();
-        uc.StatePlaceLink += (s, e) => seen.Add(((ucState)s).bnode);
+        var seen = new List<string>();
+        uc.StatePlaceLink += (s, e) => seen.Add("bnode=" + ((ucState)s).bnode);
+        uc.StateRevokeLink += (s, e) => seen.Add("enode=" + ((ucState)s).enode);
         using (Host(uc))
-        {
-            Click(uc, "toolStripMenuItemPlaceLink");
-            Click(uc, "toolStripMenuItemPlaceLink");
-        }
-        Assert.Equal(new[] { 5, -1 }, seen);
-    }
-
-    [Fact]
-    public void Tag_end_state_toggles_enode_and_raises_StateRevokeLink_both_times()
-    {
-        var uc = new ucState(1) { StateIndex = 5 };
-        var seen = new List<int>();
-        uc.StateRevokeLink += (s, e) => seen.Add(((ucState)s).enode);
-        using (Host(uc))
-        {
-            Click(uc, "toolStripMenuItemRevokeLink");
-            Click(uc, "toolStripMenuItemRevokeLink");
-        }
-        Assert.Equal(new[] { 5, -1 }, seen);
+            foreach (var item in new[] { "toolStripMenuItemPlaceLink", "toolStripMenuItemRevokeLink", "toolStripMenuItemPlaceLink", "toolStripMenuItemRevokeLink" })
+                Click(uc, item);
+        Assert.Equal(new[] { "bnode=5", "enode=5", "bnode=-1", "enode=-1" }, seen);
     }
 
     [Fact]
