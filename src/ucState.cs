@@ -102,8 +102,7 @@ namespace ClassLib_RTU
         }
         protected override void OnPaint(PaintEventArgs e)
         {
-            // The Pen and both brushes are created on every paint and are not disposed in this
-            // method.
+            // The Pen and both brushes are created on every paint and disposed before it returns.
             Pen pen = new Pen(cEdgeColor, 1);
             Brush brush = new SolidBrush(cFaceColor);
             Rectangle rect = this.ClientRectangle;
@@ -139,12 +138,16 @@ namespace ClassLib_RTU
             {
                 // The name is always drawn in red with the default system font, centred in the
                 // client rectangle; a null name draws only the shape.
+                brush.Dispose();
                 brush = new SolidBrush(Color.Red);
                 StringFormat strFmt = new StringFormat();
                 strFmt.Alignment = StringAlignment.Center;
                 strFmt.LineAlignment = StringAlignment.Center;
                 e.Graphics.DrawString(szName, SystemFonts.DefaultFont, brush, (RectangleF)rect, strFmt);
+                strFmt.Dispose();
             }
+            pen.Dispose();
+            brush.Dispose();
             return;
         }
 
@@ -385,8 +388,10 @@ namespace ClassLib_RTU
             prompt.Controls.Add(label);
             prompt.Controls.Add(textBox);
             prompt.ShowDialog();
+            string text = textBox.Text;
+            prompt.Dispose();
             if (update == 1)
-                return textBox.Text;
+                return text;
             else
                 return "";
         }
