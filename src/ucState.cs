@@ -143,7 +143,7 @@ namespace ClassLib_RTU
                 StringFormat strFmt = new StringFormat();
                 strFmt.Alignment = StringAlignment.Center;
                 strFmt.LineAlignment = StringAlignment.Center;
-                e.Graphics.DrawString(szName, SystemFonts.DefaultFont, brush, (RectangleF)rect, strFmt);
+                e.Graphics.DrawString(szName, SystemFonts.DefaultFont, brush, rect, strFmt);
                 strFmt.Dispose();
             }
             pen.Dispose();
